@@ -104,7 +104,7 @@ namespace UpdateEngine
         private static bool IsPathInsideFolder(string sPath, string sFolder)
         {
             string sFullPath = Path.GetFullPath(sPath);
-            string sFullFolder = Path.GetFullPath(sFolder).TrimEnd('\\', '/') + "\\";
+            string sFullFolder = Path.GetFullPath(sFolder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             return sFullPath.StartsWith(sFullFolder, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -140,7 +140,7 @@ namespace UpdateEngine
                     foreach (String sFile in arrFiles)
                     { 
 
-                        int iIndex = sFile.IndexOf("\\" + iFileID.ToString() + "_");
+                        int iIndex = sFile.IndexOf(Path.DirectorySeparatorChar + iFileID.ToString() + "_");
                         string sDestFileName = sFile.Substring(iIndex);
                         if (sDestFileName.ToUpper().Contains("THUMBS"))
                         {
@@ -153,7 +153,7 @@ namespace UpdateEngine
                         }
                         else
                         {
-                            sDestFileName = sDestFileName.Replace("\\" + iFileID.ToString() + "_", "");
+                            sDestFileName = sDestFileName.Replace(Path.DirectorySeparatorChar + iFileID.ToString() + "_", "");
 
                             if (objLog.DestFile.Length != 0)
                             {
@@ -962,10 +962,16 @@ namespace UpdateEngine
         {
             DirectoryInfo FileInfo = new DirectoryInfo(FileName);
 
-            DirectorySecurity Security = FileInfo.GetAccessControl();
-            // Rights Removal
-            Security.RemoveAccessRule(new FileSystemAccessRule(Account, Rights, ControlType));
-            FileInfo.SetAccessControl(Security);
+            try
+            {
+                DirectorySecurity Security = FileInfo.GetAccessControl();
+                // Rights Removal
+                Security.RemoveAccessRule(new FileSystemAccessRule(Account, Rights, ControlType));
+                FileInfo.SetAccessControl(Security);
+            }
+            catch (PlatformNotSupportedException)
+            {
+            }
         }
         void SetLableText()
         {

@@ -9,10 +9,11 @@ using System.Windows.Forms;
 
 namespace UpdateEngine
 {
-    class clsConfigReader
+    class ClsVersion
     {
         #region "VARIABLES"
         public static int iAttempt;
+        public static string m_sCorporation;
         #endregion
 
         #region "METHODS"
@@ -63,7 +64,7 @@ namespace UpdateEngine
         /// </summary>
         /// <param name="sKey"></param>
         /// <param name="sValue"></param>
-        public static void UpdateConfigFile(string sKey, string sValue)
+        public void UpdateConfigFile(string sKey, string sValue)
         {
             CopyADCRConfigFile();
             String sProcessName = AppDomain.CurrentDomain.FriendlyName;
@@ -114,7 +115,7 @@ namespace UpdateEngine
                 }
                 catch (Exception ex)
                 {
-                    ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
+                    ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
                 }
                 finally
                 {
@@ -126,7 +127,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
             }
         }
         /// <summary>
@@ -197,7 +198,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with UpdateConfigFile() \n " + ex.Message + "\n" + ex.StackTrace);
             }
         }
         #endregion "UpdateConfigFile"
@@ -224,11 +225,17 @@ namespace UpdateEngine
             FileStream oStream = null;
 
             //Deny Read permission for self
-            FileSecurity oFileSecurity = file.GetAccessControl();
-            string sIdentity = WindowsIdentity.GetCurrent().Name;
-            oFileSecurity.RemoveAccessRule
-            (new FileSystemAccessRule(sIdentity, FileSystemRights.ReadData, AccessControlType.Allow));
-            file.SetAccessControl(oFileSecurity);
+            try
+            {
+                FileSecurity oFileSecurity = file.GetAccessControl();
+                string sIdentity = WindowsIdentity.GetCurrent().Name;
+                oFileSecurity.RemoveAccessRule
+                (new FileSystemAccessRule(sIdentity, FileSystemRights.ReadData, AccessControlType.Allow));
+                file.SetAccessControl(oFileSecurity);
+            }
+            catch (PlatformNotSupportedException)
+            {
+            }
             try
             {
                 oStream = file.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.None);
@@ -237,7 +244,7 @@ namespace UpdateEngine
             catch (IOException ex)
             {
                 bFileOpen = true;
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with FileIsInUse() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with FileIsInUse() \n " + ex.Message + "\n" + ex.StackTrace);
             }
           
             return bFileOpen;
@@ -299,7 +306,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with GetConfigValue() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with GetConfigValue() \n " + ex.Message + "\n" + ex.StackTrace);
                 return sValue;
             }
             finally
@@ -308,6 +315,35 @@ namespace UpdateEngine
                 oNode = null;
             }
 
+        }
+
+        /// <summary>
+        /// This function is used to Get config value of the installed config file
+        /// </summary>
+        /// <returns>sValue</returns>
+        public string GetConfigValue(string Key)
+        {
+            return GetConfigValue(GetAutoDCRPath() + "\\Config.adcr", Key);
+        }
+
+        /// <summary>
+        /// This function is used to compare the installed version with the given version, part by part as numbers
+        /// </summary>
+        /// <returns>more than 0 when the given version is newer, less than 0 when it is older, else 0</returns>
+        public int CompareVersionStrings(string sLatestVersion)
+        {
+            string[] arrInstalled = GetVersion().Split('.');
+            string[] arrLatest = sLatestVersion.Split('.');
+            for (int i = 0; i < Math.Max(arrInstalled.Length, arrLatest.Length); i++)
+            {
+                long lInstalled = i < arrInstalled.Length ? Convert.ToInt64(arrInstalled[i]) : 0;
+                long lLatest = i < arrLatest.Length ? Convert.ToInt64(arrLatest[i]) : 0;
+                if (lInstalled != lLatest)
+                {
+                    return lLatest.CompareTo(lInstalled);
+                }
+            }
+            return 0;
         }
 
         /// <summary>
@@ -361,7 +397,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with GetDecryptConfig() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with GetDecryptConfig() \n " + ex.Message + "\n" + ex.StackTrace);
             }
             return sDecryptValue;
         }
@@ -405,7 +441,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with GetDecryptConfigValue() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with GetDecryptConfigValue() \n " + ex.Message + "\n" + ex.StackTrace);
             }
            
             return sDecryptValue;       
@@ -434,7 +470,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with CopyFile() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with CopyFile() \n " + ex.Message + "\n" + ex.StackTrace);
             }
         }
 
@@ -442,7 +478,7 @@ namespace UpdateEngine
         /// This function is used to Get Version
         /// </summary>
         /// <returns>sVersion</returns>
-        public static string GetVersion()
+        public string GetVersion()
         {
             CopyADCRConfigFile();
             String sProcessName = AppDomain.CurrentDomain.FriendlyName;
@@ -471,7 +507,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with GetVersion() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with GetVersion() \n " + ex.Message + "\n" + ex.StackTrace);
                 return "";
             }
             finally
@@ -523,7 +559,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with CheckSingleRunEnable() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with CheckSingleRunEnable() \n " + ex.Message + "\n" + ex.StackTrace);
                 return false;
             }
             finally
@@ -556,7 +592,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with CheckAutoScrutinyEnable() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with CheckAutoScrutinyEnable() \n " + ex.Message + "\n" + ex.StackTrace);
                 return false;
             }
 
@@ -618,7 +654,7 @@ namespace UpdateEngine
             }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with CreateDirectory() \n " + ex.Message + "\n" + ex.StackTrace); 
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with CreateDirectory() \n " + ex.Message + "\n" + ex.StackTrace); 
             }
             return sFolderPath;
            
@@ -641,9 +677,12 @@ namespace UpdateEngine
                 // Set the new access settings.
                 file2.SetAccessControl(oDirectorySecurity);
             }
+            catch (PlatformNotSupportedException)
+            {
+            }
             catch (Exception ex)
             {
-                ErrorLog("Error Occured in" + sProcessName + " in clsConfigReader.cs with RemoveDirectorySecurity() \n " + ex.Message + "\n" + ex.StackTrace);
+                ErrorLog("Error Occured in" + sProcessName + " in ClsVersion.cs with RemoveDirectorySecurity() \n " + ex.Message + "\n" + ex.StackTrace);
             }
         }
         #endregion "RemoveDirectorySecurity"

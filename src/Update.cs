@@ -1,0 +1,27 @@
+using System;
+using System.Windows.Forms;
+
+namespace UpdateEngine
+{
+    /// <summary>
+    /// Progress window of an update: runs the update of its type once it is shown.
+    /// </summary>
+    public partial class Update : Form
+    {
+        public static bool LaunchReleaseNote = false;
+
+        private string m_sUpdateType = null;
+        private string m_sAcadVersion = null;
+
+        public Update(string updateType) : this(updateType, string.Empty)
+        {
+        }
+
+        public Update(string updateType, string acadVersion)
+        {
+            InitializeComponent();
+            m_sUpdateType = updateType;
+            m_sAcadVersion = acadVersion;
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+
+namespace UpdateEngine.Tests
+{
+    /// <summary>
+    /// A temporary install folder holding the built program, started as a user starts it.
+    /// </summary>
+    sealed class Install : IDisposable
+    {
+        public static readonly string Built = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "UpdateEngine-" + Guid.NewGuid().ToString("N"));
+
+        public Install()
+        {
+            Directory.CreateDirectory(Folder);
+            foreach (string sFile in new[] { "UpdateEngine.exe", "UpdateEngine.exe.config", "Config.adcr", "Config.org" })
+            {
+                File.Copy(Path.Combine(Built, sFile), Path.Combine(Folder, sFile));
+            }
+        }
+
+        public string this[string sFile]
+        {
+            get { return Path.Combine(Folder, sFile); }
+        }
+
+        public void Run(params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "UpdateEngine.exe " + string.Join(" ", args));
+            info.WorkingDirectory = Folder;
+            info.UseShellExecute = false;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process p = Process.Start(info))
+            {
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    throw new TimeoutException("UpdateEngine.exe did not end");
+                }
+            }
+        }
+
+        /// <summary>A setting of the installed Config.adcr, read by the program's own decryption.</summary>
+        public string Setting(string sKey)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(ClsVersion.GetDecryptConfigValue("DCR", this["Config.adcr"]));
+            XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='" + sKey + "']");
+            return node == null ? null : node.Attributes["VALUE"].Value;
+        }
+
+        public void AppSetting(string sKey, string sValue)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(this["UpdateEngine.exe.config"]);
+            XmlElement node = (XmlElement)doc.SelectSingleNode("//appSettings/add[@key='" + sKey + "']");
+            if (node == null)
+            {
+                node = doc.CreateElement("add");
+                node.SetAttribute("key", sKey);
+                doc.SelectSingleNode("//appSettings").AppendChild(node);
+            }
+            node.SetAttribute("value", sValue);
+            doc.Save(this["UpdateEngine.exe.config"]);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
