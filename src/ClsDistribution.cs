@@ -620,6 +620,7 @@ namespace UpdateEngine
                 responseStream = response.GetResponseStream();
 
                 FileInfo file1 = new FileInfo(localDestinationFilePath);
+                Directory.CreateDirectory(file1.DirectoryName);
                 DirectoryInfo dir = new DirectoryInfo(file1.DirectoryName);
                 // Remove the read-only attribute from the destination folder
                 dir.Attributes = dir.Attributes & ~FileAttributes.ReadOnly;

@@ -62,11 +62,11 @@ namespace UpdateEngine
                 {
                     int iRetVal = -1;
                     string sTemp = System.IO.File.ReadAllText(sFName);
-                    // Only the first character of UStat.txt counts, read as a digit; an empty file
-                    // leaves the value at -1.
+                    // Only the first character of UStat.txt counts, read as the raw status byte
+                    // (0, 1 or 2) that ClsUpdateMgmt writes; an empty file leaves the value at -1.
                     foreach (char c in sTemp)
                     {
-                        iRetVal = c - '0';
+                        iRetVal = c;
                         break;
                     }
                     // A status of 0 returns early and leaves UStat.txt in place.
