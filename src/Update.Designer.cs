@@ -82,6 +82,7 @@ namespace UpdateEngine
             this.Name = "Update";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Update";
+            this.Shown += new System.EventHandler(this.Update_Shown);
             this.ResumeLayout(false);
             this.PerformLayout();
 

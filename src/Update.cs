@@ -23,5 +23,18 @@ namespace UpdateEngine
             m_sUpdateType = updateType;
             m_sAcadVersion = acadVersion;
         }
+
+        private void Update_Shown(object sender, EventArgs e)
+        {
+            Refresh();
+            if (m_sUpdateType == "COMPONENT")
+            {
+                new ClsUpdateMgmt(this).PerformOperation();
+            }
+            else
+            {
+                Close();
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Xml;
 
 namespace UpdateEngine.Tests
@@ -50,6 +51,16 @@ namespace UpdateEngine.Tests
             doc.LoadXml(ClsVersion.GetDecryptConfigValue("DCR", this["Config.adcr"]));
             XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='" + sKey + "']");
             return node == null ? null : node.Attributes["VALUE"].Value;
+        }
+
+        public void WriteSettings(string sXml)
+        {
+            byte[] plain = Encoding.ASCII.GetBytes(sXml);
+            for (int i = 0; i < plain.Length; i++)
+            {
+                plain[i] ^= (byte)"DCR"[i % 3];
+            }
+            File.WriteAllBytes(this["Config.adcr"], plain);
         }
 
         public void AppSetting(string sKey, string sValue)
