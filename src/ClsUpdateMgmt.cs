@@ -19,6 +19,9 @@ namespace UpdateEngine
 {
     class ClsUpdateMgmt
     {
+        // server of the update service, taken from the first URL setting that answers
+        public static string m_sServerURL = null;
+
         UpdateService.ReceiveUpdate m_ReceiveUpdate = null;
         string m_sCorporation = null;
         string m_Status = "";
@@ -79,6 +82,7 @@ namespace UpdateEngine
                     if (bStatus == true)
                     {
                         m_ReceiveUpdate.Url = sFinalURL;
+                        m_sServerURL = sURL;
                         break;
                     }
                 }

@@ -31,6 +31,10 @@ namespace UpdateEngine
             {
                 new ClsUpdateMgmt(this).PerformOperation();
             }
+            else if (m_sUpdateType == "GALROZA")
+            {
+                new ClsGalrozaMgmt(this, m_sAcadVersion).PerformOperation();
+            }
             else
             {
                 Close();

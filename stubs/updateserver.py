@@ -1,13 +1,15 @@
 #!/usr/bin/python3
 """Stand-in for the maker's update server, so that UpdateEngine runs against this machine.
 
-It answers ReceiveUpdate.asmx over HTTP (SOAP 1.1, document/literal, namespace
+It answers ReceiveUpdate.asmx and ReceiveGalroza.asmx over HTTP (SOAP 1.1, document/literal, namespace
 http://tempuri.org/; a GET answers 200) and serves the same data folder over FTP (pyftpdlib).
 Every answer is computed from the data folder:
 
   <Corp>/Update/<version>/<ID>_<name>  the files of an update, zipped when its details are asked
   <Corp>/Update/<version>.txt          one line a file, "ID;DestFile;DestFolder"; a line "GALROZA"
                                        says that the add-on files changed with this version
+  <Corp>/Galroza/<file>                the add-on files, zipped when their details are asked
+  <Corp>/Galroza.txt                   one line an add-on file, "ServerFile;DestFolder"
   <Corp>/Config/, loader folders       what the program fetches over FTP
 
 The latest version of a corporation is its highest <version> folder, compared part by part as
@@ -100,6 +102,16 @@ def log_list(corp):
     return logs
 
 
+def galroza_details(corp):
+    return make_zip(os.path.join(ROOT, corp, 'Galroza'), '%s_GALROZA.zip' % corp)
+
+
+def galroza_list(corp):
+    return [('DGalroza', {'ServerFile': row[0], 'DestFolder': row[1],
+                          'FileDate': file_date(os.path.join(ROOT, corp, 'Galroza', row[0]))})
+            for row in rows(os.path.join(ROOT, corp, 'Galroza.txt'))]
+
+
 def download(file_name, offset, buffer_size):
     path = os.path.join(ZIPS, re.split(r'[\\/]', file_name)[-1])
     if not os.path.isfile(path):
@@ -112,6 +124,7 @@ def download(file_name, offset, buffer_size):
 SERVICES = {
     '/ReceiveUpdate.asmx': {'GetLatestVersion': latest_version, 'GetUpdateDetails': update_details,
                             'IsGALROZAUpdated': is_galroza_updated, 'GetLogList': log_list, 'DownloadUpdate': download},
+    '/ReceiveGalroza.asmx': {'GetGalrozaDetails': galroza_details, 'GetLogList': galroza_list, 'DownloadUpdate': download},
 }
 
 

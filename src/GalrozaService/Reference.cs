@@ -7,6 +7,42 @@ namespace UpdateEngine.GalrozaService {
     public delegate void GetIsQAApprovedCompletedEventHandler(object sender, GetIsQAApprovedCompletedEventArgs e);
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.7.3190.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="ReceiveGalrozaSoap", Namespace="http://tempuri.org/")]
+    public partial class ReceiveGalroza : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        /// <remarks/>
+        public ReceiveGalroza() {
+            this.Url = "http://localhost/ReceiveGalroza.asmx";
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/GetGalrozaDetails", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public FileDetails GetGalrozaDetails(string corporation) {
+            object[] results = this.Invoke("GetGalrozaDetails", new object[] {
+                        corporation});
+            return ((FileDetails)(results[0]));
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/GetLogList", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public DGalroza[] GetLogList(string corporation) {
+            object[] results = this.Invoke("GetLogList", new object[] {
+                        corporation});
+            return ((DGalroza[])(results[0]));
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/DownloadUpdate", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public byte[] DownloadUpdate(string fileName, long offset, int bufferSize) {
+            object[] results = this.Invoke("DownloadUpdate", new object[] {
+                        fileName, offset, bufferSize});
+            return ((byte[])(results[0]));
+        }
+    }
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.7.3190.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]

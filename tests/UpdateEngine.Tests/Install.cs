@@ -4,6 +4,9 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
+// The runs share the machine's processes: a CAD stand-in of one test would stop another's update.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace UpdateEngine.Tests
 {
     /// <summary>
