@@ -28,11 +28,6 @@ namespace UpdateEngine.Tests
                 "<configuration><appSettings><add key=\"SERVER\" value=\"local\" /><add key=\"LOGS\" value=\"1\" /></appSettings></configuration>");
         }
 
-        static string ErrorLogs(Install install)
-        {
-            return string.Concat(Directory.GetFiles(install["ErrorLogs"]).Select(File.ReadAllText));
-        }
-
         [Fact]
         public void OlderServerVersionByNumberIsUpToDate()
         {
@@ -180,7 +175,7 @@ namespace UpdateEngine.Tests
             {
                 install.AppSetting("URL", "http://127.0.0.1:" + StubServer.FreePort());
                 install.Run("COMPONENT");
-                Assert.Contains("Error in PerformOperation()", ErrorLogs(install));
+                Assert.Contains("Error in PerformOperation() in ClsUpdateMgmt.cs", install.ErrorLogs());
                 Assert.False(File.Exists(install["UStat.txt"]));
             }
         }

@@ -61,6 +61,21 @@ namespace UpdateEngine.Tests
         }
 
         [Fact]
+        public void MissingAddOnFilesOnTheServerEndInTheErrorLog()
+        {
+            using (Install install = new Install())
+            using (StubServer server = new StubServer())
+            {
+                File.WriteAllText(install["Version.xml"], "<Versions><AcadVers><AcadVer Name=\"2018\" /></AcadVers></Versions>");
+                server.File("DEMO/Update/1.1.0.txt", "1;;[APP_PATH]\nGALROZA\n");
+                server.File("DEMO/Update/1.1.0/1_App.txt", "application");
+                server.Start(install);
+                install.Run("COMPONENT");
+                Assert.Contains("Error in PerformOperation() in ClsGalrozaMgmt.cs", install.ErrorLogs());
+            }
+        }
+
+        [Fact]
         public void BrokenVersionXmlFallsBackTo2007To2019()
         {
             using (Install install = Run("<Versions><AcadVers>", "GALROZA"))

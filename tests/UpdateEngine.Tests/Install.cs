@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 
@@ -45,6 +46,11 @@ namespace UpdateEngine.Tests
                     throw new TimeoutException("UpdateEngine.exe did not end");
                 }
             }
+        }
+
+        public string ErrorLogs()
+        {
+            return string.Concat(Directory.GetFiles(this["ErrorLogs"]).Select(File.ReadAllText));
         }
 
         /// <summary>A setting of the installed Config.adcr, read by the program's own decryption.</summary>
