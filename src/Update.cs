@@ -22,6 +22,14 @@ namespace UpdateEngine
             InitializeComponent();
             m_sUpdateType = updateType;
             m_sAcadVersion = acadVersion;
+            lblCurrStatus.Invalidated += new InvalidateEventHandler(lblCurrStatus_Invalidated);
+        }
+
+        // The update runs on this thread: paint each change of its status, and with it the rest of the window.
+        private void lblCurrStatus_Invalidated(object sender, InvalidateEventArgs e)
+        {
+            lblCurrStatus.Update();
+            Application.DoEvents();
         }
 
         private void Update_Shown(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 
@@ -177,6 +178,23 @@ namespace UpdateEngine.Tests
                 install.Run("COMPONENT");
                 Assert.Contains("Error in PerformOperation() in ClsUpdateMgmt.cs", install.ErrorLogs());
                 Assert.False(File.Exists(install["UStat.txt"]));
+            }
+        }
+
+        [Fact]
+        public void StatusThatTheUpdateWritesIsPaintedAtOnce()
+        {
+            using (Update form = new Update("COMPONENT"))
+            {
+                form.Shown -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "Update_Shown");
+                form.Show();
+                Label status = (Label)form.Controls.Find("lblCurrStatus", true)[0];
+                string sPainted = null;
+                status.Paint += delegate { sPainted = status.Text + " " + status.ForeColor.Name; };
+                status.Text = "Downloading update files.";
+                Assert.Equal("Downloading update files. ControlText", sPainted);
+                status.ForeColor = System.Drawing.Color.Red;
+                Assert.Equal("Downloading update files. Red", sPainted);
             }
         }
     }
