@@ -298,8 +298,9 @@ namespace UpdateEngine
                     return;
                 }
                 
-                // download update
-                UpdateDownLoader(fDetails.FullName, fDetails.iSize);
+                // download update; a download that did not complete ends the update with its status
+                if (UpdateDownLoader(fDetails.FullName, fDetails.iSize) == false)
+                    throw new Exception(m_lblCurrStatus.Text);
 
                 //assign log list
                 objClsDistribution.LogList = this.m_LogList;
@@ -608,8 +609,14 @@ namespace UpdateEngine
                     {
                         Buffer = CallWebMethod(fInfo.FullName, FileSize, iOffset);
 
-                        ProgressMeter.bIsOperationRunning = true;
-                        ProgressMeter._I_ATTEMPT = 0;
+                        // the attempts count until a chunk comes; when they are used up the download fails
+                        if (Buffer == null && ProgressMeter.bIsOperationRunning == false)
+                            throw new WebException(m_lblCurrStatus.Text);
+                        if (Buffer != null)
+                        {
+                            ProgressMeter.bIsOperationRunning = true;
+                            ProgressMeter._I_ATTEMPT = 0;
+                        }
 
                         // Zone for inspection and predictin of network speed
                         int iSampleZone = iLoopCount % ProgressMeter.ChunkSizeSampleInterval;
@@ -634,6 +641,7 @@ namespace UpdateEngine
                     {
                         m_lblCurrStatus.Text = "Update not available on server !";
                         ProgressMeter.bIsOperationRunning = false;
+                        FStreamWriter.Close();
                         return false;
                     }
 
@@ -674,8 +682,7 @@ namespace UpdateEngine
                     m_lblCurrStatus.Text = "Trying to restablish the connection ! " + ProgressMeter._I_ATTEMPT;
                     Thread.Sleep(1000);
                     ProgressMeter._I_ATTEMPT++;
-                    UpdateDownLoader(sFileName, FileSize);
-                    return false;
+                    return UpdateDownLoader(sFileName, FileSize);
                 }
                 
                 if (FStreamWriter != null)

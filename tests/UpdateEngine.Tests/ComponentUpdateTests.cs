@@ -170,6 +170,37 @@ namespace UpdateEngine.Tests
         }
 
         [Fact]
+        public void ServerThatStopsDuringTheDownloadEndsTheUpdateWithNothingPlaced()
+        {
+            using (Install install = new Install())
+            using (StubServer server = new StubServer())
+            {
+                Serve(server, "1.1.0", "1;;[APP_PATH]");
+                byte[] big = new byte[32 << 20];
+                new Random(7).NextBytes(big);
+                File.WriteAllBytes(Path.Combine(server.Data, "DEMO/Update/1.1.0/1_App.txt"), big);
+                server.Start(install);
+                using (Process update = install.Start("COMPONENT"))
+                {
+                    while (!update.HasExited && !(Directory.Exists(install["Update"]) && Directory.GetFiles(install["Update"], "*.zip").Any()))
+                    {
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    server.Stop();
+                    bool bEnded = update.WaitForExit(60000);
+                    if (!bEnded)
+                    {
+                        update.Kill();
+                    }
+                    Assert.True(bEnded);
+                }
+                Assert.False(File.Exists(install["App.txt"]));
+                Assert.Contains("Error in UpdateDownLoader() in ClsUpdateMgmt.cs", install.ErrorLogs());
+                Assert.Contains("Error in PerformOperation() in ClsUpdateMgmt.cs", install.ErrorLogs());
+            }
+        }
+
+        [Fact]
         public void ServerThatDoesNotAnswerEndsInTheErrorLog()
         {
             using (Install install = new Install())

@@ -32,13 +32,18 @@ namespace UpdateEngine.Tests
             get { return Path.Combine(Folder, sFile); }
         }
 
-        public void Run(params string[] args)
+        public Process Start(params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "UpdateEngine.exe " + string.Join(" ", args));
             info.WorkingDirectory = Folder;
             info.UseShellExecute = false;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process p = Process.Start(info))
+            return Process.Start(info);
+        }
+
+        public void Run(params string[] args)
+        {
+            using (Process p = Start(args))
             {
                 if (!p.WaitForExit(120000))
                 {

@@ -51,13 +51,19 @@ namespace UpdateEngine.Tests
             return iPort;
         }
 
-        public void Dispose()
+        public void Stop()
         {
             if (m_Process != null)
             {
                 m_Process.StandardInput.Close();
                 m_Process.WaitForExit(10000);
+                m_Process = null;
             }
+        }
+
+        public void Dispose()
+        {
+            Stop();
             Directory.Delete(Data, true);
         }
     }
