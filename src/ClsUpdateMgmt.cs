@@ -515,9 +515,16 @@ namespace UpdateEngine
                         continue;
                     if (procName.Contains("ACAD"))
                     {
-                        p.CloseMainWindow();
-                        p.Kill();
-                        
+                        // a program that takes the close request closes itself and can save its work; only one that does not is stopped
+                        try
+                        {
+                            if (p.CloseMainWindow() == false)
+                                p.Kill();
+                        }
+                        catch (Exception ex)
+                        {
+                            ClsDistribution.ErrorLog("Error in CloseAutoCAD() in ClsUpdateMgmt.cs" + "\n" + ex.Message.ToString());
+                        }
                     }
                 }
             }

@@ -159,13 +159,16 @@ namespace UpdateEngine.Tests
                 SingleRun(install);
                 Serve(server, "1.1.0", "1;;[APP_PATH]");
                 server.Start(install);
-                File.Copy("/bin/sleep", install["acad-standin"]);
-                using (Process cad = Process.Start(install["acad-standin"], "60"))
+                // a CAD stand-in that saves its drawing when it is asked to close
+                File.Copy("/bin/bash", install["acad-standin"]);
+                using (Process cad = Process.Start(install["acad-standin"],
+                    "-c \"trap 'kill $!; sleep 0.2; echo saved > " + install["drawing.txt"] + "; exit' TERM; sleep 60 & wait\""))
                 {
                     install.Run("COMPONENT");
                     Assert.True(cad.WaitForExit(5000));
                 }
                 Assert.Equal("application", File.ReadAllText(install["App.txt"]));
+                Assert.Equal("saved\n", File.ReadAllText(install["drawing.txt"]));
             }
         }
 
