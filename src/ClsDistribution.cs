@@ -810,7 +810,7 @@ namespace UpdateEngine
             return sAutoDCRPath;
         }
 
-        public bool FileIsInUse(System.IO.FileInfo file)
+        public bool FileIsInUse(System.IO.FileInfo file, bool bRetry = true)
         {
             bool Locked = false;
             try
@@ -823,10 +823,16 @@ namespace UpdateEngine
                 // Filestream Object
                 FileStream fs;
                 // FileSecurity Objects
-                FileSecurity FSecure = file.GetAccessControl();
-                string CurrentUser = WindowsIdentity.GetCurrent().Name;
-                FSecure.RemoveAccessRule(new FileSystemAccessRule(CurrentUser, FileSystemRights.ReadData, AccessControlType.Allow));
-                file.SetAccessControl(FSecure);
+                try
+                {
+                    FileSecurity FSecure = file.GetAccessControl();
+                    string CurrentUser = WindowsIdentity.GetCurrent().Name;
+                    FSecure.RemoveAccessRule(new FileSystemAccessRule(CurrentUser, FileSystemRights.ReadData, AccessControlType.Allow));
+                    file.SetAccessControl(FSecure);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                }
                 // Open the file on FileShare.None
                 try
                 {
@@ -835,9 +841,14 @@ namespace UpdateEngine
                 }
                 catch (IOException)
                 {
-                    GetProcessesOfFileInUse(file.FullName);
-                    Thread.Sleep(1000);
-                    Locked = FileIsInUse(file);        
+                    // stop the process of the file's name once, then look again whether the file is still locked
+                    Locked = true;
+                    if (bRetry)
+                    {
+                        GetProcessesOfFileInUse(file.FullName);
+                        Thread.Sleep(1000);
+                        Locked = FileIsInUse(file, false);
+                    }
                 }
 
             }
@@ -865,7 +876,7 @@ namespace UpdateEngine
                     {
                         string sProcessName = p.ProcessName.ToUpper();
 
-                        if (sProcessName.Contains(strfileName))
+                        if (sProcessName == strfileName)
                         {
                             p.CloseMainWindow();
                             p.Kill();

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -55,6 +57,38 @@ namespace UpdateEngine.Tests
             {
                 meter.SetMeterColor(bar);
                 Assert.Equal(Color.FromArgb(R, G, B).ToArgb(), bar.ForeColor.ToArgb());
+            }
+        }
+
+        [Fact]
+        public void LockedFileIsInUseAfterTheProcessOfItsNameIsStoppedOnce()
+        {
+            string sFolder = Path.Combine(Path.GetTempPath(), "UpdateLock-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(sFolder);
+            File.Copy("/bin/sleep", Path.Combine(sFolder, "lockholder"));
+            File.Copy("/bin/sleep", Path.Combine(sFolder, "lockholder-other"));
+            string sLocked = Path.Combine(sFolder, "lockholder.dll");
+            File.WriteAllText(sLocked, "");
+            using (Process holder = Process.Start(Path.Combine(sFolder, "lockholder"), "60"))
+            using (Process other = Process.Start(Path.Combine(sFolder, "lockholder-other"), "60"))
+            {
+                try
+                {
+                    using (new FileStream(sLocked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                        Task<bool> check = Task.Run(() => new ClsDistribution(null).FileIsInUse(new FileInfo(sLocked)));
+                        Assert.True(check.Wait(10000));
+                        Assert.True(check.Result);
+                    }
+                    Assert.True(holder.WaitForExit(5000));
+                    Assert.False(other.HasExited);
+                }
+                finally
+                {
+                    if (!other.HasExited)
+                        other.Kill();
+                    Directory.Delete(sFolder, true);
+                }
             }
         }
 
