@@ -69,23 +69,24 @@ namespace UpdateEngine
                                 Directory.CreateDirectory(directoryName1);
                             }
 
-                            FileStream streamWriter = File.Create(completepath);
-
-                            int size = 2048;
-                            byte[] data = new byte[2048];
-                            while (true)
+                            using (FileStream streamWriter = File.Create(completepath))
                             {
-                                size = s.Read(data, 0, data.Length);
-                                if (size > 0)
+                                int size = 2048;
+                                byte[] data = new byte[2048];
+                                while (true)
                                 {
-                                    streamWriter.Write(data, 0, size);
+                                    size = s.Read(data, 0, data.Length);
+                                    if (size > 0)
+                                    {
+                                        streamWriter.Write(data, 0, size);
+                                    }
+                                    else
+                                    {
+                                        break;
+                                    }
                                 }
-                                else
-                                {
-                                    break;
-                                }
+                                streamWriter.Close();
                             }
-                            streamWriter.Close();
                         }
                         SetLableText();
                     }
@@ -284,8 +285,9 @@ namespace UpdateEngine
                         File.SetCreationTime(sDestFilePath, objLog.FileDate);
                         File.Delete(sSourcePath);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ErrorLog("Error in DistributeGalrozaComponents() in ClsDistribution.cs\n" + ex.Message.ToString());
                     }
                     SetLableText();
                 }
@@ -639,6 +641,13 @@ namespace UpdateEngine
             catch (Exception ex)
             {
                 ErrorLog("Error in DownloadFile() in ClsDistribution.cs\n" + ex.Message.ToString());
+            }
+            finally
+            {
+                if (responseStream != null)
+                    responseStream.Close();
+                if (response != null)
+                    response.Close();
             }
         }
 
