@@ -90,10 +90,10 @@ namespace UpdateEngine
 
                     XmlElement settingnode = xmldoc.CreateElement("SETTING");
                     XmlAttribute settingattribute = xmldoc.CreateAttribute("KEY");
-                    settingattribute.InnerXml = sKey;
+                    settingattribute.Value = sKey;
                     settingnode.Attributes.Append(settingattribute);
                     settingattribute = xmldoc.CreateAttribute("VALUE");
-                    settingattribute.InnerXml = sValue;
+                    settingattribute.Value = sValue;
                     settingnode.Attributes.Append(settingattribute);
                     parentnode.AppendChild(settingnode);
                     xmldoc.Save(sFile);
@@ -101,7 +101,7 @@ namespace UpdateEngine
                 }
                 else
                 {
-                    xmlnode.Attributes["VALUE"].InnerXml = sValue;
+                    xmlnode.Attributes["VALUE"].Value = sValue;
                     xmldoc.Save(sFile);
                     sContent = EncryptandDecryptFile(ref Key, sFile);
                 }
@@ -156,12 +156,14 @@ namespace UpdateEngine
                 string sKey ;
                 string sOldValue;
                 string sNewValue;
+                bool bUpdated = false;
                 foreach (XmlNode xmlnode in downloadedconfignodelist)
                 {
                     sKey = xmlnode.Attributes["KEY"].InnerXml;
                     if (sKey == sUpdateKey)
                     {
                         sNewValue = sUpdateValue;
+                        bUpdated = true;
 
                         XmlNode curconfignode = xmldoc.SelectSingleNode("//SETTINGS/SETTING[@KEY='" + sKey + "']");
                         if (curconfignode == null)
@@ -173,7 +175,7 @@ namespace UpdateEngine
                             settingattribute.InnerXml = sKey;
                             settingnode.Attributes.Append(settingattribute);
                             settingattribute = xmldoc.CreateAttribute("VALUE");
-                            settingattribute.InnerXml = sNewValue;
+                            settingattribute.Value = sNewValue;
                             settingnode.Attributes.Append(settingattribute);
                             parentnode.AppendChild(settingnode);
                             xmldoc.Save(sFile);
@@ -184,17 +186,21 @@ namespace UpdateEngine
                             sOldValue = curconfignode.Attributes["VALUE"].InnerXml.ToString();
                             if (sNewValue != curconfignode.Attributes["VALUE"].InnerXml)
                             {
-                                curconfignode.Attributes["VALUE"].InnerXml = sNewValue;
+                                curconfignode.Attributes["VALUE"].Value = sNewValue;
                             }
                             xmldoc.Save(sFile);
                             sContent = GetDecryptConfig(ref Key, sFile);
                         }
                     }
                 }
-                FileStream fs = File.Create(sFile);
-                byte[] info = new UTF8Encoding(true).GetBytes(sContent);
-                fs.Write(info, 0, info.Length);
-                fs.Close();
+                // without the key in the downloaded config nothing changed, and the installed config stays as it is
+                if (bUpdated)
+                {
+                    FileStream fs = File.Create(sFile);
+                    byte[] info = new UTF8Encoding(true).GetBytes(sContent);
+                    fs.Write(info, 0, info.Length);
+                    fs.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -271,7 +277,7 @@ namespace UpdateEngine
         /// </returns>
         public static string EncryptandDecryptFile(ref string sKey, String sConfigFileName)
         {
-            return GetDecryptConfig(ref sKey, GetAutoDCRPath() + "\\config.adcr");
+            return GetDecryptConfig(ref sKey, sConfigFileName);
         }
         
         /// <summary>

@@ -26,6 +26,32 @@ namespace UpdateEngine.Tests
         }
 
         [Fact]
+        public void DownloadedConfigDecidesWhetherTheInstalledSettingIsWritten()
+        {
+            // the settings of the folder that the test runner loads the program from
+            string sConfig = Path.Combine(ClsVersion.GetAutoDCRPath(), "Config.adcr");
+            File.Copy(Path.Combine(Install.Built, "Config.org"), Path.Combine(ClsVersion.GetAutoDCRPath(), "Config.org"), true);
+            byte[] shipped = File.ReadAllBytes(Path.Combine(Install.Built, "Config.adcr"));
+            File.WriteAllBytes(sConfig, shipped);
+            using (Install downloaded = new Install())
+            {
+                try
+                {
+                    downloaded.WriteSettings("<SETTINGS><SETTING KEY=\"NewKey\" VALUE=\"server\" /></SETTINGS>");
+                    ClsVersion.UpdateConfigFile(downloaded["Config.adcr"], "OtherKey", "local");
+                    Assert.Equal(shipped, File.ReadAllBytes(sConfig));
+                    ClsVersion.UpdateConfigFile(downloaded["Config.adcr"], "NewKey", "local");
+                    Assert.Equal("local", new ClsVersion().GetConfigValue("NewKey"));
+                    Assert.Equal("1.0.0", new ClsVersion().GetVersion());
+                }
+                finally
+                {
+                    File.WriteAllBytes(sConfig, shipped);
+                }
+            }
+        }
+
+        [Fact]
         public void ConfigThatDoesNotReadIsReplacedFromConfigOrg()
         {
             using (Install install = new Install())
