@@ -13,6 +13,7 @@ namespace UpdateEngine
     {
         #region "VARIABLES"
         public static int iAttempt;
+        private static bool m_bLogging = false;
         public static string m_sCorporation;
         #endregion
 
@@ -612,6 +613,12 @@ namespace UpdateEngine
             sProcessName = sProcessName.Substring(0, sProcessName.IndexOf('.'));
             FileStream fs=null;
             StreamWriter m_streamWriter=null ;
+            // an error met while the log is written (its folder's security) is not logged again, else the logging never ends
+            if (m_bLogging)
+            {
+                return;
+            }
+            m_bLogging = true;
             try
             {
                 String sLOGLocation = CreateDirectory("ErrorLogs") ;
@@ -626,6 +633,7 @@ namespace UpdateEngine
             }
             finally
             {
+                m_bLogging = false;
                 if (m_streamWriter != null)
                 {///* Check if stream is Open, if Open then close it */
                     m_streamWriter.Flush();
