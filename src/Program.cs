@@ -86,8 +86,8 @@ namespace UpdateEngine
                             XmlDocument xmldoc = new XmlDocument();
                             xmldoc.Load(path);
                             // Each AcadVer Name attribute must be empty or an integer; a missing
-                            // attribute or non-numeric text throws, and the outer catch ends the
-                            // whole run silently.
+                            // attribute or non-numeric text throws, and the outer catch logs it and
+                            // ends the whole run.
                             XmlNodeList xnList = xmldoc.SelectNodes("//Versions/AcadVers/AcadVer");
                             foreach (XmlNode xn in xnList)
                             {
@@ -140,8 +140,9 @@ namespace UpdateEngine
                     System.Threading.Thread.Sleep(3000);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ClsDistribution.ErrorLog("Error in Main() in Program.cs\n" + ex.Message.ToString());
             }
         }
 
