@@ -343,7 +343,6 @@ namespace UpdateEngine
                     {
                         if (sKey != "MachineGUID4LocalRun")
                         {
-                            sKey = node.Attributes["VALUE"].InnerXml.ToString();
                             if (sValue != node.Attributes["VALUE"].InnerXml)
                             {
                                 node.Attributes["VALUE"].InnerXml = sValue;
@@ -498,13 +497,11 @@ namespace UpdateEngine
 
                 XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 
-                string sKey = colDownloadNode1.Attributes["KEY"].InnerXml;
                 string sValue = colDownloadNode1.Attributes["VALUE"].InnerXml;
 
                 XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 if (node != null)
                 {
-                    sAgentPath = node.Attributes["VALUE"].InnerXml;
                     if (sValue != node.Attributes["VALUE"].InnerXml)
                     {
                         sMessage = "Update terminated because Installed Corporation " + node.Attributes["VALUE"].InnerXml + " is different from downloading Server. \n change the corporation path in UpdateEngine.exe.config";
@@ -555,13 +552,11 @@ namespace UpdateEngine
 
                 XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
 
-                string sKey = colDownloadNode1.Attributes["KEY"].InnerXml;
                 string sValue = colDownloadNode1.Attributes["VALUE"].InnerXml;
 
                 XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 if (node != null)
                 {
-                    sAgentPath = node.Attributes["VALUE"].InnerXml;
                     if (sValue != node.Attributes["VALUE"].InnerXml)
                     {
                         sMessage1 = "Update will be terminate because Corporation " + node.Attributes["VALUE"].InnerXml + " In Installed Config is different with Corporation " + sValue + " in NewConfig.";
@@ -696,8 +691,7 @@ namespace UpdateEngine
 
                     using (FileStream fs = new System.IO.FileStream(tempFileName, System.IO.FileMode.OpenOrCreate))
                     {
-                        Byte[] info = null;
-                        info = System.Text.Encoding.ASCII.GetBytes(sInstalledConfigXml);
+                        Byte[] info = System.Text.Encoding.ASCII.GetBytes(sInstalledConfigXml);
                         fs.Seek(0, System.IO.SeekOrigin.End);
                         fs.Write(info, 0, info.Length);
                         fs.Close();
@@ -714,8 +708,7 @@ namespace UpdateEngine
                             tempFileName = System.IO.Path.GetTempFileName();
                             using (FileStream fs = new System.IO.FileStream(tempFileName, System.IO.FileMode.OpenOrCreate))
                             {
-                                Byte[] info = null;
-                                info = System.Text.Encoding.ASCII.GetBytes(sInstalledConfigXml);
+                                Byte[] info = System.Text.Encoding.ASCII.GetBytes(sInstalledConfigXml);
                                 fs.Seek(0, System.IO.SeekOrigin.End);
                                 fs.Write(info, 0, info.Length);
                                 fs.Close();
@@ -925,8 +918,7 @@ namespace UpdateEngine
                 FileStream fsNewCSV = null;
                 System.IO.StreamWriter srNewCSV = null;
                 String strContent = "";
-                bool bFileExists = false;
-                bFileExists = System.IO.File.Exists(sDestFilePath);
+                bool bFileExists = System.IO.File.Exists(sDestFilePath);
                 if (bFileExists)
                 {
                     strContent = System.IO.File.ReadAllText(sDestFilePath);

@@ -77,8 +77,7 @@ namespace UpdateEngine
                         continue;
                     string sFinalURL = sURL + "/ReceiveUpdate.asmx";
                     
-                    bool bStatus = false;
-                    bStatus = CallHttpWebRequest(sFinalURL);
+                    bool bStatus = CallHttpWebRequest(sFinalURL);
                     if (bStatus == true)
                     {
                         m_ReceiveUpdate.Url = sFinalURL;
@@ -95,10 +94,8 @@ namespace UpdateEngine
         {
             try
             {
-                string strURL = URL; 
-
 	            // Create a 'HttpWebRequest' object for the specified url. 
-	            HttpWebRequest myHttpWebRequest =(HttpWebRequest) HttpWebRequest.Create (strURL);
+	            HttpWebRequest myHttpWebRequest =(HttpWebRequest) HttpWebRequest.Create (URL);
 
 	            // Assign the response object of 'HttpWebRequest' to a 'HttpWebResponse' variable.
                 HttpWebResponse myHttpWebResponse = (HttpWebResponse)myHttpWebRequest.GetResponse();
@@ -160,8 +157,7 @@ namespace UpdateEngine
                     m_sOSBit = "32BIT";
                 }
 
-                UpdateService.FileDetails fDetails = null;
-                fDetails = m_ReceiveUpdate.GetUpdateDetails(m_sCorporation, m_sLatestServerVersion, m_sOSBit);
+                UpdateService.FileDetails fDetails = m_ReceiveUpdate.GetUpdateDetails(m_sCorporation, m_sLatestServerVersion, m_sOSBit);
                 string[] arrFileName = fDetails.FullName.Split("\\".ToCharArray());
 
                 m_sDownloadedZipName = arrFileName[arrFileName.Length - 1];
@@ -200,8 +196,7 @@ namespace UpdateEngine
                 }
 
                 //check the single run enable
-                bool bSingleRun = false;
-                bSingleRun = CheckSingleRunEnable();
+                bool bSingleRun = CheckSingleRunEnable();
 
                 //if any autocad application is running at this time then close it.
                 bool bExeRunning = CheckAutoCADRunning();
@@ -232,8 +227,7 @@ namespace UpdateEngine
                     }
                 }
 
-                bool bIsGALROZAUpdated = false;
-                bIsGALROZAUpdated = m_ReceiveUpdate.IsGALROZAUpdated(m_sCorporation);
+                bool bIsGALROZAUpdated = m_ReceiveUpdate.IsGALROZAUpdated(m_sCorporation);
                 if (bIsGALROZAUpdated == true)
                 {
                     bstat[0] = 2;
@@ -395,8 +389,7 @@ namespace UpdateEngine
                     string sTempPath = Path.GetTempFileName();
                     using (FileStream FStream = new FileStream(sTempPath, FileMode.OpenOrCreate))
                     {
-                        byte[] dataToWrite = null;
-                        dataToWrite = Encoding.ASCII.GetBytes(sXMLString);
+                        byte[] dataToWrite = Encoding.ASCII.GetBytes(sXMLString);
 
                         FStream.Seek(0, SeekOrigin.End);
                         FStream.Write(dataToWrite, 0, dataToWrite.Length);
@@ -416,8 +409,7 @@ namespace UpdateEngine
                             string sTempPath2 = Path.GetTempFileName();
                             using (FileStream FStream = new FileStream(sTempPath2, FileMode.OpenOrCreate))
                             {
-                                byte[] dataToWrite = null;
-                                dataToWrite = Encoding.ASCII.GetBytes(sXMLString);
+                                byte[] dataToWrite = Encoding.ASCII.GetBytes(sXMLString);
 
                                 FStream.Seek(0, SeekOrigin.End);
                                 FStream.Write(dataToWrite, 0, dataToWrite.Length);

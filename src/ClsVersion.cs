@@ -34,7 +34,6 @@ namespace UpdateEngine
                 sProcessName = sProcessName.Substring(0, sProcessName.IndexOf('.'));
                 string sFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 sFile = Path.Combine(sFile, "Config.adcr");
-                FileInfo finfo = new FileInfo(sFile);
 
                 string sContent = EncryptandDecryptFile(ref Key, sFile);
                 XmlDocument oXmldoc = new XmlDocument();
@@ -155,7 +154,6 @@ namespace UpdateEngine
                 xmldownloadeddoc.LoadXml(sContent.ToString());
                 XmlNodeList downloadedconfignodelist = xmldownloadeddoc.SelectNodes("//SETTINGS/SETTING");
                 string sKey ;
-                string sOldValue;
                 string sNewValue;
                 bool bUpdated = false;
                 foreach (XmlNode xmlnode in downloadedconfignodelist)
@@ -184,7 +182,6 @@ namespace UpdateEngine
                         }
                         else 
                         {
-                            sOldValue = curconfignode.Attributes["VALUE"].InnerXml.ToString();
                             if (sNewValue != curconfignode.Attributes["VALUE"].InnerXml)
                             {
                                 curconfignode.Attributes["VALUE"].Value = sNewValue;
@@ -373,8 +370,7 @@ namespace UpdateEngine
                     string sTempPath = Path.GetTempFileName();
                     using (FileStream objFileStream = new FileStream(sTempPath, FileMode.OpenOrCreate))
                     {
-                        byte[] bytes = null;
-                        bytes = Encoding.ASCII.GetBytes(sDecryptValue);
+                        byte[] bytes = Encoding.ASCII.GetBytes(sDecryptValue);
                         objFileStream.Seek(0, SeekOrigin.End);
                         objFileStream.Write(bytes, 0, bytes.Length);
                         objFileStream.Close();
@@ -390,8 +386,7 @@ namespace UpdateEngine
                             sTempPath = Path.GetTempFileName();
                             using (FileStream objFileStream = new FileStream(sTempPath, FileMode.OpenOrCreate))
                             {
-                                byte[] bytes = null;
-                                bytes = Encoding.ASCII.GetBytes(sDecryptValue);
+                                byte[] bytes = Encoding.ASCII.GetBytes(sDecryptValue);
                                 objFileStream.Seek(0, SeekOrigin.End);
                                 objFileStream.Write(bytes, 0, bytes.Length);
                                 objFileStream.Close();
@@ -652,7 +647,6 @@ namespace UpdateEngine
             try
             {
                 #region "SET SECURITY"
-                string sPath = GetAutoDCRPath();
                 string sIdentity = WindowsIdentity.GetCurrent().Name;
                 RemoveDirectorySecurity(GetAutoDCRPath(), sIdentity, FileSystemRights.ReadData, AccessControlType.Allow);
                 #endregion "SET SECURITY"
