@@ -306,13 +306,13 @@ namespace UpdateEngine
             string sInstalledConfigXml = GetDecryptConfig(ref Key, sConfigFileName);
 
             System.Xml.XmlDocument doc = new XmlDocument();
-            doc.LoadXml(sInstalledConfigXml.ToString());
+            doc.LoadXml(sInstalledConfigXml);
             try 
             {
                 sInstalledConfigXml = EncryptandDecryptFile(sDownloadedConfigFile);
 
                 System.Xml.XmlDocument doc1 = new XmlDocument();
-                doc1.LoadXml(sInstalledConfigXml.ToString());
+                doc1.LoadXml(sInstalledConfigXml);
 
                 XmlNodeList colDownloadNode1 = doc1.SelectNodes("//SETTINGS/SETTING");
                 foreach (XmlNode dXmlNode in colDownloadNode1)
@@ -486,14 +486,14 @@ namespace UpdateEngine
             string sInstalledConfigXml = EncryptandDecryptFile(sConfigFileName);
 
             System.Xml.XmlDocument doc = new XmlDocument();
-            doc.LoadXml(sInstalledConfigXml.ToString());
+            doc.LoadXml(sInstalledConfigXml);
             try
             {
                 string sAgentPath = sPath + "\\Config.adcr";
                 sInstalledConfigXml = EncryptandDecryptFile(sAgentPath);
 
                 System.Xml.XmlDocument doc1 = new XmlDocument();
-                doc1.LoadXml(sInstalledConfigXml.ToString());
+                doc1.LoadXml(sInstalledConfigXml);
 
                 XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 
@@ -541,14 +541,14 @@ namespace UpdateEngine
             string sInstalledConfigXml = EncryptandDecryptFile(sConfigFileName);
 
             System.Xml.XmlDocument doc = new XmlDocument();
-            doc.LoadXml(sInstalledConfigXml.ToString());
+            doc.LoadXml(sInstalledConfigXml);
             try
             {
                 string sAgentPath = sPath + "\\NewConfig.adcr";
                 sInstalledConfigXml = EncryptandDecryptFile(sAgentPath);
 
                 System.Xml.XmlDocument doc1 = new XmlDocument();
-                doc1.LoadXml(sInstalledConfigXml.ToString());
+                doc1.LoadXml(sInstalledConfigXml);
 
                 XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
 
@@ -746,7 +746,7 @@ namespace UpdateEngine
                         keyCounter = 0;
                     }
 
-                    char result = Convert.ToChar(Convert.ToByte(fileData[i]) ^ Convert.ToByte(key[keyCounter]));
+                    char result = Convert.ToChar(fileData[i] ^ Convert.ToByte(key[keyCounter]));
                     encryptedPassword.Append(result);
                     keyCounter++;
                 }
@@ -990,13 +990,13 @@ namespace UpdateEngine
         {
             if (iDotCnt < 5)
             {
-                m_Status = m_lblCurrStatus.Text.ToString();
+                m_Status = m_lblCurrStatus.Text;
                 m_lblCurrStatus.Text = m_Status + " .";
                 iDotCnt = iDotCnt + 1;
             }
             else
             {
-                m_Status = m_lblCurrStatus.Text.ToString();
+                m_Status = m_lblCurrStatus.Text;
                 m_Status = m_Status.Replace(" .", string.Empty);
                 m_lblCurrStatus.Text = m_Status;
                 iDotCnt = 0;

@@ -70,7 +70,7 @@ namespace UpdateEngine
                 averageBytesPerMilliSec = ChunkSize / TimeTakenToDownloadInMs; //Actual Download Speed - Bytes/ms;
 
                 // Example: at 40 bytes/ms, 40 * 800 = 32000 bytes for the next chunk.
-                long BytesToDownloadPerInterval = Convert.ToInt64(((double)averageBytesPerMilliSec) * PreferredTransferDuration);
+                long BytesToDownloadPerInterval = Convert.ToInt64(averageBytesPerMilliSec * PreferredTransferDuration);
 
                 // A target of 10KB or less is raised to 16KB rather than shrinking the chunk
                 // further.
@@ -120,7 +120,7 @@ namespace UpdateEngine
         {
             try
             {
-                long BytesPerInterval = Convert.ToInt64(((double)averageBytesPerMilliSec) * PreferredTransferDuration);
+                long BytesPerInterval = Convert.ToInt64(averageBytesPerMilliSec * PreferredTransferDuration);
                 // Dividing by 1024 happens before multiplying by 2. Example: 40 bytes/ms * 800 =
                 // 32000 bytes, then 32000 / 1024 = 31, then * 2 = 62, which falls in the Good
                 // band.

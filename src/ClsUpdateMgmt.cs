@@ -551,7 +551,7 @@ namespace UpdateEngine
         private bool UpdateDownLoader(string sFileName, long FileSize)
         {
             // note existing title value
-            string sTitle = m_lblTitle.Text.ToString();
+            string sTitle = m_lblTitle.Text;
 
             long iOffset = 0;
             FileStream FStreamWriter = null;
@@ -597,7 +597,7 @@ namespace UpdateEngine
 
                 while (iOffset < FileSize)
                 {
-                    if (m_lblCurrStatus.Text.ToString().Contains("Downloading update files") == false)
+                    if (m_lblCurrStatus.Text.Contains("Downloading update files") == false)
                     {
                         m_lblCurrStatus.Text = "Downloading update files.";
                     }
@@ -695,13 +695,13 @@ namespace UpdateEngine
         {
             if (iDotCnt < 5)
             {
-                m_Status = m_lblCurrStatus.Text.ToString();
+                m_Status = m_lblCurrStatus.Text;
                 m_lblCurrStatus.Text = m_Status + " .";
                 iDotCnt++;
             }
             else
             {
-                m_Status = m_lblCurrStatus.Text.ToString();
+                m_Status = m_lblCurrStatus.Text;
                 m_Status = m_Status.Replace(" .", string.Empty);
                 m_lblCurrStatus.Text = m_Status;
                 iDotCnt = 0;

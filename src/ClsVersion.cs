@@ -37,7 +37,7 @@ namespace UpdateEngine
 
                 string sContent = EncryptandDecryptFile(ref Key, sFile);
                 XmlDocument oXmldoc = new XmlDocument();
-                oXmldoc.LoadXml(sContent.ToString());
+                oXmldoc.LoadXml(sContent);
                 bIsValid = true;
 
                 #endregion "VALIDATE"
@@ -80,7 +80,7 @@ namespace UpdateEngine
             string Key = "DCR";
             string sContent = EncryptandDecryptFile(ref Key, sFile);
             XmlDocument xmldoc = new XmlDocument();
-            xmldoc.LoadXml(sContent.ToString());
+            xmldoc.LoadXml(sContent);
             try
             {
                 XmlNode xmlnode = xmldoc.SelectSingleNode("//SETTINGS/SETTING[@KEY='" + sKey + "']");
@@ -146,12 +146,12 @@ namespace UpdateEngine
             string Key = "DCR";
             string sContent = GetDecryptConfig(ref Key, sFile);
             XmlDocument xmldoc = new XmlDocument();
-            xmldoc.LoadXml(sContent.ToString());
+            xmldoc.LoadXml(sContent);
             try
             {
                 sContent = EncryptandDecryptFile(ref Key, sDownloadedConfigFile);
                 XmlDocument xmldownloadeddoc = new XmlDocument();
-                xmldownloadeddoc.LoadXml(sContent.ToString());
+                xmldownloadeddoc.LoadXml(sContent);
                 XmlNodeList downloadedconfignodelist = xmldownloadeddoc.SelectNodes("//SETTINGS/SETTING");
                 string sKey ;
                 string sNewValue;
@@ -504,7 +504,7 @@ namespace UpdateEngine
                     return sVersion;
                 }
 
-                sVersion = oNode.Attributes["VALUE"].InnerXml.ToString();
+                sVersion = oNode.Attributes["VALUE"].InnerXml;
                 return sVersion;
             }
             catch (Exception ex)
