@@ -145,8 +145,8 @@ namespace UpdateEngine
                         string sDestFileName = sFile.Substring(iIndex);
                         if (sDestFileName.ToUpper().Contains("THUMBS"))
                         {
-                            FileInfo FIZip = new FileInfo(sFile); // To Get File Information
-                            bool bFileInUse = FileIsInUse(FIZip);
+                            FileInfo fInfo = new FileInfo(sFile); // To Get File Information
+                            bool bFileInUse = FileIsInUse(fInfo);
                             if (bFileInUse == false)
                             {
                                 File.Delete(sFile);
@@ -167,7 +167,7 @@ namespace UpdateEngine
                             }
                             
                             string sDestFilePath = Path.Combine(sSystemFolder, sDestFileName);
-                            System.IO.FileInfo FIZip = new FileInfo(sDestFilePath); // To Get File Information
+                            System.IO.FileInfo fInfo = new FileInfo(sDestFilePath); // To Get File Information
 
                             string lower_DestFileName = sDestFileName.ToLower();
                             if (lower_DestFileName == "updateengine.exe" ||  lower_DestFileName == "loadarx.exe")
@@ -191,7 +191,7 @@ namespace UpdateEngine
                             }
 
 
-                            bool bFileInUse = FileIsInUse(FIZip);
+                            bool bFileInUse = FileIsInUse(fInfo);
                             if (bFileInUse == true)
                             {
                                 if (fileInUse == string.Empty || fileInUse == null)
@@ -267,7 +267,7 @@ namespace UpdateEngine
                 foreach (DGalroza objLog in listsDGalroza)
                 {
                     string sSourcePath = Path.Combine(m_FIZip.DirectoryName, objLog.ServerFile);
-                    FileInfo FIZip = new FileInfo(sSourcePath); // To Get File Information
+                    FileInfo fInfoSource = new FileInfo(sSourcePath); // To Get File Information
 
                     string sSystemFolder = GetDefaultSystemFolder(objLog.DestFolder);
                     if (!Directory.Exists(sSystemFolder))
@@ -275,9 +275,9 @@ namespace UpdateEngine
                         Directory.CreateDirectory(sSystemFolder);
                     }
 
-                    string sDestFilePath = Path.Combine(sSystemFolder, FIZip.Name);
-                    FileInfo FIZip1 = new FileInfo(sDestFilePath); // To Get File Information
-                    bool bFileInUse = FileIsInUse(FIZip1);
+                    string sDestFilePath = Path.Combine(sSystemFolder, fInfoSource.Name);
+                    FileInfo fInfoDest = new FileInfo(sDestFilePath); // To Get File Information
+                    bool bFileInUse = FileIsInUse(fInfoDest);
 
                     try
                     {
@@ -314,8 +314,8 @@ namespace UpdateEngine
                 System.Xml.XmlDocument doc1 = new XmlDocument();
                 doc1.LoadXml(sInstalledConfigXml);
 
-                XmlNodeList colDownloadNode1 = doc1.SelectNodes("//SETTINGS/SETTING");
-                foreach (XmlNode dXmlNode in colDownloadNode1)
+                XmlNodeList downloadedNodeList = doc1.SelectNodes("//SETTINGS/SETTING");
+                foreach (XmlNode dXmlNode in downloadedNodeList)
                 {
                     string sKey = dXmlNode.Attributes["KEY"].InnerXml;
                     string sValue = dXmlNode.Attributes["VALUE"].InnerXml;
@@ -489,15 +489,15 @@ namespace UpdateEngine
             doc.LoadXml(sInstalledConfigXml);
             try
             {
-                string sAgentPath = sPath + "\\Config.adcr";
-                sInstalledConfigXml = EncryptandDecryptFile(sAgentPath);
+                string sDownloadedConfigPath = sPath + "\\Config.adcr";
+                sInstalledConfigXml = EncryptandDecryptFile(sDownloadedConfigPath);
 
                 System.Xml.XmlDocument doc1 = new XmlDocument();
                 doc1.LoadXml(sInstalledConfigXml);
 
-                XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
+                XmlNode downloadedNode = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 
-                string sValue = colDownloadNode1.Attributes["VALUE"].InnerXml;
+                string sValue = downloadedNode.Attributes["VALUE"].InnerXml;
 
                 XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 if (node != null)
@@ -544,15 +544,15 @@ namespace UpdateEngine
             doc.LoadXml(sInstalledConfigXml);
             try
             {
-                string sAgentPath = sPath + "\\NewConfig.adcr";
-                sInstalledConfigXml = EncryptandDecryptFile(sAgentPath);
+                string sDownloadedConfigPath = sPath + "\\NewConfig.adcr";
+                sInstalledConfigXml = EncryptandDecryptFile(sDownloadedConfigPath);
 
                 System.Xml.XmlDocument doc1 = new XmlDocument();
                 doc1.LoadXml(sInstalledConfigXml);
 
-                XmlNode colDownloadNode1 = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
+                XmlNode downloadedNode = doc1.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
 
-                string sValue = colDownloadNode1.Attributes["VALUE"].InnerXml;
+                string sValue = downloadedNode.Attributes["VALUE"].InnerXml;
 
                 XmlNode node = doc.SelectSingleNode("//SETTINGS/SETTING[@KEY='Corpo_Name']");
                 if (node != null)
@@ -737,7 +737,7 @@ namespace UpdateEngine
                 int keyLength = key.Length;
                 int keyCounter = 0;
                 // Create StringBuilder Object
-                System.Text.StringBuilder encryptedPassword = new System.Text.StringBuilder();
+                System.Text.StringBuilder configXmlBuilder = new System.Text.StringBuilder();
 
                 for (int i = 0; i < fileDataLength; i++)
                 {
@@ -747,10 +747,10 @@ namespace UpdateEngine
                     }
 
                     char result = Convert.ToChar(fileData[i] ^ Convert.ToByte(key[keyCounter]));
-                    encryptedPassword.Append(result);
+                    configXmlBuilder.Append(result);
                     keyCounter++;
                 }
-                sInstalledConfigXml = encryptedPassword.ToString();
+                sInstalledConfigXml = configXmlBuilder.ToString();
                 if (sInstalledConfigXml.Contains("SETTING"))
                 {
                     sInstalledConfigXml = sInstalledConfigXml.Replace("\0", "");
@@ -915,8 +915,8 @@ namespace UpdateEngine
             if (iLogState == 1)
             {
                 // Create StreamWriter objects to files to write to
-                FileStream fsNewCSV = null;
-                System.IO.StreamWriter srNewCSV = null;
+                FileStream fsLog = null;
+                System.IO.StreamWriter swLog = null;
                 String strContent = "";
                 bool bFileExists = System.IO.File.Exists(sDestFilePath);
                 if (bFileExists)
@@ -925,31 +925,31 @@ namespace UpdateEngine
                 }
                 try
                 {
-                    fsNewCSV = new FileStream(sDestFilePath, FileMode.OpenOrCreate, FileAccess.Write);
-                    srNewCSV = new System.IO.StreamWriter(fsNewCSV);
-                    srNewCSV.BaseStream.Seek(0, SeekOrigin.End);
+                    fsLog = new FileStream(sDestFilePath, FileMode.OpenOrCreate, FileAccess.Write);
+                    swLog = new System.IO.StreamWriter(fsLog);
+                    swLog.BaseStream.Seek(0, SeekOrigin.End);
                     string sCheckString = "*--------------------------" + System.DateTime.Now.ToString("dd-MM-yyyy") + " --------------------------*";
                     if (strContent.Contains(sCheckString) == true)
                     {
-                        srNewCSV.WriteLine("@ " + System.DateTime.Now.ToString("HH:mm:ss") + " - " + LogText);
+                        swLog.WriteLine("@ " + System.DateTime.Now.ToString("HH:mm:ss") + " - " + LogText);
                     }
                     else
                     {
                         if (bFileExists == true)
                         {
-                            srNewCSV.WriteLine("*---------------------------------------------------------------*\n\n");
+                            swLog.WriteLine("*---------------------------------------------------------------*\n\n");
                         }
 
                         if (bFileExists == true)
                         {
-                            srNewCSV.WriteLine("\r\r\r\n\n\n" + "*--------------------------" + System.DateTime.Now.ToString("dd-MM-yyyy") + " --------------------------* ");
+                            swLog.WriteLine("\r\r\r\n\n\n" + "*--------------------------" + System.DateTime.Now.ToString("dd-MM-yyyy") + " --------------------------* ");
                         }
                         else
                         {
-                            srNewCSV.WriteLine("\n" + "*--------------------------" + System.DateTime.Now.ToString("dd-MM-yyyy") + " --------------------------* ");
+                            swLog.WriteLine("\n" + "*--------------------------" + System.DateTime.Now.ToString("dd-MM-yyyy") + " --------------------------* ");
                         }
 
-                        srNewCSV.WriteLine("@ " + System.DateTime.Now.ToString("HH:mm:ss") + " - " + LogText);
+                        swLog.WriteLine("@ " + System.DateTime.Now.ToString("HH:mm:ss") + " - " + LogText);
 
                     }
 
@@ -960,27 +960,27 @@ namespace UpdateEngine
                 }
                 finally
                 {
-                    if (srNewCSV != null)
+                    if (swLog != null)
                     {
                         // Flush the buffer to the log file
-                        srNewCSV.Flush();
-                        srNewCSV.Close();
+                        swLog.Flush();
+                        swLog.Close();
                     }
                 }
 
             }
         }
 
-        public static void RemoveDirectorySecurity(String FileName, String Account, FileSystemRights Rights, AccessControlType ControlType)
+        public static void RemoveDirectorySecurity(String FolderPath, String Account, FileSystemRights Rights, AccessControlType ControlType)
         {
-            DirectoryInfo FileInfo = new DirectoryInfo(FileName);
+            DirectoryInfo dInfo = new DirectoryInfo(FolderPath);
 
             try
             {
-                DirectorySecurity Security = FileInfo.GetAccessControl();
+                DirectorySecurity Security = dInfo.GetAccessControl();
                 // Rights Removal
                 Security.RemoveAccessRule(new FileSystemAccessRule(Account, Rights, ControlType));
-                FileInfo.SetAccessControl(Security);
+                dInfo.SetAccessControl(Security);
             }
             catch (PlatformNotSupportedException)
             {
@@ -1036,21 +1036,21 @@ namespace UpdateEngine
 
         static public void ErrorLog(String LogText)
         {
-            FileStream fsNewCSV = null;
-            System.IO.StreamWriter srNewCSV = null;
+            FileStream fsLog = null;
+            System.IO.StreamWriter swLog = null;
             try
             {
                 String strPath = CreateDirectory("ErrorLogs");
                 String strDestFilePath = strPath + "\\UpdateEngine_Error_LOG_" + DateTime.Today.ToString("dd_MM_yyyy") + ".log";
 
-                fsNewCSV = new FileStream(strDestFilePath, FileMode.OpenOrCreate, FileAccess.Write);
-                srNewCSV = new System.IO.StreamWriter(fsNewCSV);
-                srNewCSV.BaseStream.Seek(0, SeekOrigin.End);
+                fsLog = new FileStream(strDestFilePath, FileMode.OpenOrCreate, FileAccess.Write);
+                swLog = new System.IO.StreamWriter(fsLog);
+                swLog.BaseStream.Seek(0, SeekOrigin.End);
 
                 DateTime dt = DateTime.Now;
                 string str1 = dt.ToLongTimeString();
-                srNewCSV.WriteLine(str1 + " @ " + LogText);
-                srNewCSV.WriteLine("*-------------*--------------*--------------*--------------*--------------*");
+                swLog.WriteLine(str1 + " @ " + LogText);
+                swLog.WriteLine("*-------------*--------------*--------------*--------------*--------------*");
             }
             catch (Exception)
             {
@@ -1058,11 +1058,11 @@ namespace UpdateEngine
             }
             finally
             {
-                if (srNewCSV != null)
+                if (swLog != null)
                 {
                     // Flush the buffer to the log file
-                    srNewCSV.Flush();
-                    srNewCSV.Close();
+                    swLog.Flush();
+                    swLog.Close();
                 }
             }
         }

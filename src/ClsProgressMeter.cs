@@ -44,7 +44,7 @@ namespace UpdateEngine
         /// </summary>
         public bool bIsOperationRunning;
 
-        public int _I_ATTEMPT;
+        public int iAttempt;
 
         public ClsProgressMeter()
         {
@@ -53,7 +53,7 @@ namespace UpdateEngine
             averageBytesPerMilliSec = 0;
             ChunkSizeSampleInterval = 2;
             bIsOperationRunning = false;
-            _I_ATTEMPT = 0;
+            iAttempt = 0;
         }
 
         /// <summary>

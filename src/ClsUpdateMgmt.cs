@@ -614,7 +614,7 @@ namespace UpdateEngine
                         if (Buffer != null)
                         {
                             ProgressMeter.bIsOperationRunning = true;
-                            ProgressMeter._I_ATTEMPT = 0;
+                            ProgressMeter.iAttempt = 0;
                         }
 
                         // Zone for inspection and predictin of network speed
@@ -668,7 +668,7 @@ namespace UpdateEngine
             {
                 ClsDistribution.ErrorLog("Error in UpdateDownLoader() in ClsUpdateMgmt.cs" + "\n" + ex.Message.ToString());
 
-                if (iOffset < FileSize && ProgressMeter._I_ATTEMPT < 3)
+                if (iOffset < FileSize && ProgressMeter.iAttempt < 3)
                 {
 
                     ProgressMeter.bIsOperationRunning = false;
@@ -678,9 +678,9 @@ namespace UpdateEngine
                         FStreamWriter.Close();
                     iOffset = 0;
                     m_prgStatus.Value = 0;
-                    m_lblCurrStatus.Text = "Trying to restablish the connection ! " + ProgressMeter._I_ATTEMPT;
+                    m_lblCurrStatus.Text = "Trying to restablish the connection ! " + ProgressMeter.iAttempt;
                     Thread.Sleep(1000);
-                    ProgressMeter._I_ATTEMPT++;
+                    ProgressMeter.iAttempt++;
                     return UpdateDownLoader(sFileName, FileSize);
                 }
                 
@@ -730,11 +730,11 @@ namespace UpdateEngine
                 ClsDistribution.ErrorLog("Error in CallWebMethod() in ClsUpdateMgmt.cs" + "\n" + ex.Message.ToString());
                 m_lblCurrStatus.Text = "Server Connection failed trying to resume operation !";
 
-                if (ProgressMeter._I_ATTEMPT > 2)
+                if (ProgressMeter.iAttempt > 2)
                 {
                     ProgressMeter.bIsOperationRunning = false;
                 }
-                ProgressMeter._I_ATTEMPT += 1;
+                ProgressMeter.iAttempt += 1;
                 Thread.Sleep(2000);
                 return null;
             }
@@ -743,11 +743,11 @@ namespace UpdateEngine
                 ClsDistribution.ErrorLog("Error in CallWebMethod() in ClsUpdateMgmt.cs" + "\n" + ex.Message.ToString());
                 m_lblCurrStatus.Text = "Server Connection failed trying to resume operation !";
 
-                if (ProgressMeter._I_ATTEMPT > 2)
+                if (ProgressMeter.iAttempt > 2)
                 {
                     ProgressMeter.bIsOperationRunning = false;
                 }
-                ProgressMeter._I_ATTEMPT += 1;
+                ProgressMeter.iAttempt += 1;
                 Thread.Sleep(2000);
                 return null;
             }

@@ -420,13 +420,13 @@ namespace UpdateEngine
             {
                 byte[] bytes = File.ReadAllBytes(sConfigFileName);
                 char[] keyChars = Key.ToCharArray();
-                int inBytesLenght = bytes.Length;
-                int passwordLenght = keyChars.Length;
+                int bytesLength = bytes.Length;
+                int keyLength = keyChars.Length;
                 int iCount = 0;
                 StringBuilder objStringBuilder = new StringBuilder();
-                for (int i = 0; i < inBytesLenght; i++)
+                for (int i = 0; i < bytesLength; i++)
                 {
-                    if (iCount == passwordLenght)
+                    if (iCount == keyLength)
                     {
                         iCount = 0;
                     }
@@ -607,7 +607,7 @@ namespace UpdateEngine
             String sProcessName = AppDomain.CurrentDomain.FriendlyName;
             sProcessName = sProcessName.Substring(0, sProcessName.IndexOf('.'));
             FileStream fs=null;
-            StreamWriter m_streamWriter=null ;
+            StreamWriter oStreamWriter=null ;
             // an error met while the log is written (its folder's security) is not logged again, else the logging never ends
             if (m_bLogging)
             {
@@ -619,20 +619,20 @@ namespace UpdateEngine
                 String sLOGLocation = CreateDirectory("ErrorLogs") ;
                 string s_LogFileName = sLOGLocation + "\\UpdateEngine_Error_LOG_" + (System.DateTime.Today.ToString("dd_MM_yyyy")) + ".log";
                 fs = new FileStream(s_LogFileName, FileMode.OpenOrCreate, System.IO.FileAccess.Write);
-                m_streamWriter = new StreamWriter(fs);
-                m_streamWriter.BaseStream.Seek(0, SeekOrigin.End);
+                oStreamWriter = new StreamWriter(fs);
+                oStreamWriter.BaseStream.Seek(0, SeekOrigin.End);
                 System.DateTime dt = System.DateTime.Now;
                 string s_timeString = dt.ToLongTimeString();
-                m_streamWriter.WriteLine(s_timeString + " @ " + LogText);
-                m_streamWriter.WriteLine("*-------------*--------------*--------------*--------------*--------------*");
+                oStreamWriter.WriteLine(s_timeString + " @ " + LogText);
+                oStreamWriter.WriteLine("*-------------*--------------*--------------*--------------*--------------*");
             }
             finally
             {
                 m_bLogging = false;
-                if (m_streamWriter != null)
+                if (oStreamWriter != null)
                 {///* Check if stream is Open, if Open then close it */
-                    m_streamWriter.Flush();
-                    m_streamWriter.Close();
+                    oStreamWriter.Flush();
+                    oStreamWriter.Close();
                 }
             }
         }
@@ -670,7 +670,7 @@ namespace UpdateEngine
         #endregion "CreateDirectory"
 
         #region "RemoveDirectorySecurity"
-        public static void RemoveDirectorySecurity(string FileName, string Account, System.Security.AccessControl.FileSystemRights Rights, System.Security.AccessControl.AccessControlType ControlType)
+        public static void RemoveDirectorySecurity(string FolderPath, string Account, System.Security.AccessControl.FileSystemRights Rights, System.Security.AccessControl.AccessControlType ControlType)
         { 
             String sProcessName = AppDomain.CurrentDomain.FriendlyName;
             sProcessName = sProcessName.Substring(0, sProcessName.IndexOf('.'));
@@ -678,12 +678,12 @@ namespace UpdateEngine
             try
             {
                 // Get a DirectorySecurity object that represents the current security settings.
-                DirectoryInfo file2 = new DirectoryInfo(FileName);
-                DirectorySecurity oDirectorySecurity = file2.GetAccessControl();
+                DirectoryInfo dInfo = new DirectoryInfo(FolderPath);
+                DirectorySecurity oDirectorySecurity = dInfo.GetAccessControl();
                 // Remove the FileSystemAccessRule from the security settings.
                 oDirectorySecurity.RemoveAccessRule(new FileSystemAccessRule(Account, Rights, ControlType));
                 // Set the new access settings.
-                file2.SetAccessControl(oDirectorySecurity);
+                dInfo.SetAccessControl(oDirectorySecurity);
             }
             catch (PlatformNotSupportedException)
             {

@@ -146,9 +146,9 @@ namespace UpdateEngine
             }
         }
 
-        public static void RemoveDirectorySecurity(string FileName, string Account, FileSystemRights Rights, AccessControlType ControlType)
+        public static void RemoveDirectorySecurity(string FolderPath, string Account, FileSystemRights Rights, AccessControlType ControlType)
         {
-            System.IO.DirectoryInfo dInfo = new System.IO.DirectoryInfo(FileName);
+            System.IO.DirectoryInfo dInfo = new System.IO.DirectoryInfo(FolderPath);
             DirectorySecurity dSecurity = dInfo.GetAccessControl();
             dSecurity.RemoveAccessRule(new FileSystemAccessRule(Account, Rights, ControlType));
 
@@ -177,15 +177,14 @@ namespace UpdateEngine
         }
 
         /// <summary>
-        /// Despite its name, xmlString is a file path passed to Load; the reload through LoadXml
-        /// only confirms the same content parses again.
+        /// xmlFilePath is loaded; the reload through LoadXml only confirms the same content parses again.
         /// </summary>
-        public static bool IsValidXml(string xmlString, ref string sErr)
+        public static bool IsValidXml(string xmlFilePath, ref string sErr)
         {
             try
             {
                 XmlDocument doc1 = new XmlDocument();
-                doc1.Load(xmlString);
+                doc1.Load(xmlFilePath);
                 string s = doc1.InnerXml;
                 doc1.LoadXml(s);
                 return true;
